@@ -1,7 +1,5 @@
 using System;
 using Microsoft.SharePoint.Client;
-using Microsoft.SharePoint.Client.WebParts;
-using Microsoft.SharePoint.Client.Utilities;
 
 namespace WindowsFormsApplication1
 {
