@@ -68,9 +68,9 @@ public class CentralRepoBuilderTests
             Assert.Matches("^0x010100[0-9A-F]{32} Email ", string.Join(" ", contentType.Attributes().Select(a => a.Value)));
             Assert.Equal(new[] { "Title" }.Concat(EmailFields), Titles(contentType.Element("Fields")));
 
-            contentType.Element("Fields").Elements().Single(f => (string)f.Attribute("Title") == "CC").Remove();
-            Assert.Equal("Content type with this name already exists. The following fields have been added to the existing content type: 'CC'. ",
-                Press(ContentType, url, "Email"));
+            site.Web.Element("Fields").Elements().Concat(contentType.Element("Fields").Elements()).Where(f => (string)f.Attribute("Title") == "CC").Remove();
+            Assert.Equal("Content type with this name already exists. The following fields have been added to the existing content type: 'CC'. "
+                + "The following fields have been added to the site: 'CC'", Press(ContentType, url, "Email"));
             Assert.Contains("CC", Titles(contentType.Element("Fields")));
         }
     }

@@ -253,7 +253,7 @@ namespace WindowsFormsApplication1
             {
                 try
                 {
-                    rootWebsite.Fields.GetByInternalNameOrTitle(field[0]);
+                    context.Load(rootWebsite.Fields.GetByInternalNameOrTitle(field[0]));
                     context.ExecuteQuery();
                 }
                 catch

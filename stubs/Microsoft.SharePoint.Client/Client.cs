@@ -93,12 +93,8 @@ namespace Microsoft.SharePoint.Client
     {
         internal virtual string Key => "Title";
 
-        internal T Get(string value)
-        {
-            var item = At<T>(Item(Key, value));
-            Context.Queue(item, "Get");
-            return item;
-        }
+        // As in the real library, getting an item sends nothing: only a Load or a call that uses it reaches the site.
+        internal T Get(string value) => At<T>(Item(Key, value));
 
         public IEnumerator<T> GetEnumerator() => Loaded.Elements().Select(e =>
         {
