@@ -64,9 +64,9 @@ namespace WindowsFormsApplication1
             }
             var web = context.Web;
             //get the lists collection
-            ListCollection list = web.Lists;
+            ListCollection lists = web.Lists;
             context.Load(web);
-            context.Load(list);
+            context.Load(lists);
             try
             {
                 context.ExecuteQuery();
@@ -80,7 +80,7 @@ namespace WindowsFormsApplication1
                 return "Login unsuccessful. Ensure that your user name and password are correct, and that you have permission to create lists on the given site.";
             }
             //see if list exists
-            List workspaceList = list.GetByTitle(title);
+            List workspaceList = lists.GetByTitle(title);
             context.Load(workspaceList);
             context.Load(workspaceList.Fields);
             context.Load(workspaceList.Views);
@@ -133,7 +133,7 @@ namespace WindowsFormsApplication1
                 list_inf.Title = title;
                 list_inf.Url = "Lists/" + title;
                 list_inf.TemplateType = (int)ListTemplateType.GenericList;
-                workspaceList = list.Add(list_inf);
+                workspaceList = lists.Add(list_inf);
 
                 //Add Fields//
                 foreach (String[] field in fieldsToBeAdded)
@@ -289,13 +289,13 @@ namespace WindowsFormsApplication1
                 context.Load(parentContentType);
                 context.ExecuteQuery();
 
-                ContentTypeCreationInformation  existingContentTypeCreationInfo = new ContentTypeCreationInformation()
+                ContentTypeCreationInformation contentTypeCreationInfo = new ContentTypeCreationInformation()
                 {
                     Name = title,
                     Description = "Lantavex email content type",
                     ParentContentType = parentContentType,
                 };
-                existingContentType = contentTypes.Add(existingContentTypeCreationInfo);
+                existingContentType = contentTypes.Add(contentTypeCreationInfo);
                 foreach (String[] field in fieldsToBeAdded)
                 {
                     FieldLinkCreationInformation fieldLinkInfo = new FieldLinkCreationInformation();
