@@ -145,9 +145,7 @@ namespace WindowsFormsApplication1
                 ViewCreationInformation viewCreateInfo = new ViewCreationInformation();
                 viewCreateInfo.SetAsDefaultView = true;
                 viewCreateInfo.Title = "Central Repository List Default";
-                CamlQuery camlQuery = new CamlQuery();
-                camlQuery.ViewXml = "<GroupBy><FieldRef Name='Parent_x0020_Folders'></FieldRef></GroupBy>";
-                viewCreateInfo.Query = camlQuery.ViewXml;
+                viewCreateInfo.Query = "<GroupBy><FieldRef Name='Parent_x0020_Folders'></FieldRef></GroupBy>";
                 workspaceList.Views.Add(viewCreateInfo);
 
                 message = "List Created Successfully";
@@ -217,10 +215,9 @@ namespace WindowsFormsApplication1
             
             Web rootWebsite = context.Web;
             ContentTypeCollection contentTypes = context.Web.ContentTypes;
-            var web = context.Web;
             context.Load(rootWebsite);
             context.Load(contentTypes);
-            context.Load(web.AvailableContentTypes);
+            context.Load(rootWebsite.AvailableContentTypes);
             try
             {
                 context.ExecuteQuery();

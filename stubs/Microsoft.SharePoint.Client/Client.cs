@@ -169,11 +169,6 @@ namespace Microsoft.SharePoint.Client
         public string Query { get; set; }
     }
 
-    public class CamlQuery
-    {
-        public string ViewXml { get; set; }
-    }
-
     public class ContentTypeCollection : ClientObjectCollection<ContentType>
     {
         internal override string Key => "Id";
